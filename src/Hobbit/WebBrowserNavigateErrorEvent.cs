@@ -1,0 +1,5 @@
+namespace EvnoRel
+{
+    public delegate void WebBrowserNavigateErrorEventHandler(
+        object sender, WebBrowserNavigateErrorEventArgs e);
+}
