@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -18,7 +19,13 @@ namespace EvnoRel
 
         public bool InstallationRequired() =>
             File.Exists(upgradeFile)
-            && new Version(File.ReadAllLines(upgradeFile)[0]) > typeof(UpgradeManager).Assembly.GetName().Version;
+            && Version.TryParse(File.ReadAllLines(upgradeFile)[0], out var version)
+            && version > typeof(UpgradeManager).Assembly.GetName().Version
+            && FromService(File.ReadAllLines(upgradeFile)[1]);
+
+        private static bool FromService(string link) =>
+            Uri.TryCreate(link, UriKind.Absolute, out var upgradeLink)
+            && Uri.Compare(upgradeLink, new Uri(ConfigurationManager.AppSettings["url"]), UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0;
 
         public void Install()
         {

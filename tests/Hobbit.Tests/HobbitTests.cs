@@ -87,12 +87,14 @@ namespace EvnoRel.Tests
         }
 
         [Theory]
-        [InlineData("99.0", true)]
-        [InlineData("1.0.0.0", false)]
-        public void UpgradeHandedOnByThePageIsInstalledOnlyWhenNewer(string version, bool required)
+        [InlineData("99.0", ServiceUrl + "setup.exe", true)]
+        [InlineData("1.0.0.0", ServiceUrl + "setup.exe", false)]
+        [InlineData("2", ServiceUrl + "setup.exe", false)]
+        [InlineData("99.0", "http://localhost:8000/setup.exe", false)]
+        public void UpgradeHandedOnByThePageIsInstalledOnlyWhenNewerAndFromTheService(string version, string upgradeLink, bool required)
         {
             var upgradeManager = new UpgradeManager();
-            new ExtendedScriptManager(upgradeManager, 300) { Version = version, UpgradeLink = "file:///tmp/setup.exe" }.Done();
+            new ExtendedScriptManager(upgradeManager, 300) { Version = version, UpgradeLink = upgradeLink }.Done();
             try
             {
                 Assert.Equal(required, upgradeManager.InstallationRequired());
