@@ -17,11 +17,15 @@ namespace EvnoRel
             File.WriteAllLines(upgradeFile, new[] { upgradeData.Version, upgradeData.UpgradeLink });
         }
 
-        public bool InstallationRequired() =>
-            File.Exists(upgradeFile)
-            && Version.TryParse(File.ReadAllLines(upgradeFile)[0], out var version)
-            && version > typeof(UpgradeManager).Assembly.GetName().Version
-            && FromService(File.ReadAllLines(upgradeFile)[1]);
+        public bool InstallationRequired()
+        {
+            if(!File.Exists(upgradeFile))
+                return false;
+            var upgrade = File.ReadAllLines(upgradeFile);
+            return Version.TryParse(upgrade[0], out var version)
+                && version > typeof(UpgradeManager).Assembly.GetName().Version
+                && FromService(upgrade[1]);
+        }
 
         private static bool FromService(string link) =>
             Uri.TryCreate(link, UriKind.Absolute, out var upgradeLink)
