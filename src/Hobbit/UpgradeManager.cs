@@ -29,7 +29,8 @@ namespace EvnoRel
 
         private static bool FromService(string link) =>
             Uri.TryCreate(link, UriKind.Absolute, out var upgradeLink)
-            && Uri.Compare(upgradeLink, new Uri(ConfigurationManager.AppSettings["url"]), UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0;
+            && Uri.TryCreate(ConfigurationManager.AppSettings["url"], UriKind.Absolute, out var serviceUrl)
+            && Uri.Compare(upgradeLink, serviceUrl, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0;
 
         public void Install()
         {
